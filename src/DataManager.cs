@@ -95,7 +95,7 @@ public class DataManager
 
     internal class LogManager
     {
-        private static readonly string ftpAddress = "ftp://logs.example/NAS_Public/runlogs/";
+        private static readonly string ftpAddress = Environment.GetEnvironmentVariable("RUNLOG_FTP_ADDRESS") ?? "ftp://logs.example/NAS_Public/runlogs/";
 
         private static readonly string username = "<FTP_USERNAME>";
         private static readonly string password = "<FTP_PASSWORD>";
