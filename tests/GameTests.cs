@@ -307,7 +307,11 @@ public class GameTests
             var retryArea = new GameObject("RetryArea");
             retryArea.AddComponent<SwipeManager>();
             retryArea.AddComponent<retry>().nextScene = 0;
-            Drag(100, 100, toX, 100);
+            // Out and back: what counts is how far the press ever got from where it began.
+            Game.Run("press 100 100");
+            Game.Run("move " + toX + " 100");
+            Game.Run("move 100 100");
+            Game.Run("release");
             Assert.Equal(loads ? 0 : 1, Engine.sceneIndex);
         }
     }
