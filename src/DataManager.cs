@@ -85,12 +85,14 @@ public class DataManager
 
     internal static void LogRun(int score)
     {
+        int pID = getPlayerId();
+        int gameSession = GetGameSession();
         ThreadStart job = new ThreadStart(() =>
         {
             Thread.CurrentThread.IsBackground = true;
-            LogManager.LogRun(getPlayerId(), GetGameSession(), score);
+            LogManager.LogRun(pID, gameSession, score);
         });
-        job.Invoke();
+        new Thread(job).Start();
     }
 
     internal class LogManager
@@ -121,10 +123,10 @@ public class DataManager
                     request.Method = WebRequestMethods.Ftp.AppendFile;
                     request.Credentials = new NetworkCredential(username, password);
 
-                    Stream requestStream = request.GetRequestStream();
-                    requestStream.Write(fileContents, 0, fileContents.Length);
-
-                    requestStream.Close();
+                    using (Stream requestStream = request.GetRequestStream())
+                    {
+                        requestStream.Write(fileContents, 0, fileContents.Length);
+                    }
                 }
             }
             catch (Exception e)
@@ -142,10 +144,13 @@ public class DataManager
             try
             {
                 FtpWebResponse response = (FtpWebResponse)request.GetResponse();
+                response.Close();
                 // Success! file on the server exists, return true
                 return true;
             }
-            catch (WebException ex)
+            // Only the server's "file unavailable" says that the file is missing; any other error
+            // goes to the caller, so that an existing log is never uploaded anew.
+            catch (WebException ex) when ((ex.Response as FtpWebResponse)?.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
             {
                 Debug.LogError(ex);
                 return false;
@@ -166,10 +171,10 @@ public class DataManager
                 request.Method = WebRequestMethods.Ftp.UploadFile;
                 request.Credentials = new NetworkCredential(username, password);
 
-                Stream requestStream = request.GetRequestStream();
-                requestStream.Write(fileContents, 0, fileContents.Length);
-
-                requestStream.Close();
+                using (Stream requestStream = request.GetRequestStream())
+                {
+                    requestStream.Write(fileContents, 0, fileContents.Length);
+                }
             }
         }
     }
