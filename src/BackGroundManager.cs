@@ -216,13 +216,12 @@ public class BackGroundManager
         {
             if (typeRows[typeRows.Count - 2][i] == Types.Building)
             {
-                var tower = getTower();
-
                 for (int bi = world.buildingQueue.Count - 1; bi >= 0; --bi)
                 {
                     var currentObject = world.buildingQueue[bi];
                     if (IsInBuildingZ(thisZ, currentObject))
                     {
+                        var tower = getTower();
                         float scaleZ;
                         if (System.Math.Abs(currentObject.transform.position.x - (xBegin + i * 2.7)) < 3)
                         {

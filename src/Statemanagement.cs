@@ -67,11 +67,12 @@ public class Statemanagement : MonoBehaviour
         startCanvas.enabled = false;
         gameCanvas.enabled = true;
         retryCanvas.enabled = false;
+        // The speed ramp starts again at every play, so time behind the start screen doesn't count.
+        movementHandler.Reset();
         if(reset)
         {
             hero.transform.position = beginPos;
             world.ResetWorld();
-            movementHandler.Reset();
             // Logged before scoreManager.Reset so the ended run's score and high score are the
             // ones recorded.
             DataManager.LogRun(scoreManager.getScore());

@@ -35,7 +35,7 @@ public struct SwipeAction
     public float longestDistance;
     public bool used;
     public override string ToString() {
-        return string.Format("[SwipeAction: {0}, From {1}, To {2}, Delta {3}, Time {4:0.00}s]", direction, rawDirection, startPosition, endPosition, duration);
+        return string.Format("[SwipeAction: {0}, From {1}, To {2}, Delta {3}, Time {4:0.00}s]", direction, startPosition, endPosition, rawDirection, duration);
     }
 }
 

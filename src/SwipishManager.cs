@@ -23,7 +23,7 @@ public struct SwipishAction
     public float distance;
     public float longestDistance;
     public override string ToString() {
-        return string.Format("[SwipeAction: {0}, From {1}, To {2}, Delta {3}]", direction, rawDirection, startPosition, endPosition);
+        return string.Format("[SwipishAction: {0}, From {1}, To {2}, Delta {3}]", direction, startPosition, endPosition, rawDirection);
     }
 }
 /// <summary>

@@ -170,7 +170,7 @@ public class move : MonoBehaviour
 
     void OnCollisionEnter(Collision collision)
     {
-        if (collision.contacts[0].normal.y - 1 < 0.01f)
+        if (System.Math.Abs(collision.contacts[0].normal.y - 1) < 0.01f)
         {
             lastRunningSurface = collision.collider;
         }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -101,9 +102,12 @@ public class GameTests
     }
 
     [Fact]
-    public void TheSpeedRisesOnMovesTimePointsAndIsSlowInTheAir()
+    public void TheSpeedRisesOnMovesTimePointsFromPlayAndIsSlowInTheAir()
     {
-        Play(1);
+        // Time behind the start screen doesn't count.
+        Engine.Load(1);
+        Game.Run("wait 10");
+        Game.Run("key Jump");
         float begin = Time.time;
         var movement = Game.hero.GetComponent<move>();
         // The hero is put back after each frame, so that it runs on the first rooftop for ever.
@@ -284,6 +288,13 @@ public class GameTests
         Game.Run("wait 0.3");
         Drag(100, 100, 100, 250);
         Assert.True(body.velocity.y < 3);
+        // The side of a rooftop is no running surface.
+        var rooftop = Named("Rooftop").Single(r => r.transform.position.z == 4).transform;
+        Hero.position = new Vector3(rooftop.position.x + 1.2f, 7, rooftop.position.z);
+        body.velocity = new Vector3(0, 0, 0);
+        Game.Run("wait 0.02");
+        Drag(100, 100, 100, 250);
+        Assert.True(body.velocity.y < 0);
     }
 
     [Fact]
@@ -322,37 +333,58 @@ public class GameTests
         Launch();
         var playerId = File.ReadAllLines(DataFile)[0];
         Game.Run("key Jump");
+        var server = new WebClient { Credentials = new NetworkCredential("<FTP_USERNAME>", "<FTP_PASSWORD>") };
         var rows = new List<string>();
+        var lines = new List<string>();
         for (int run = 0; run < 2; run++)
         {
             RunToDeath();
             rows.Add(playerId + "; 1; " + Game.scoreManager.scoreBoard1.text);
             Game.Run("click Retry");
+            // The log is sent beside the game; a run is seconds long, so it is there before the next.
+            for (var waited = Stopwatch.StartNew(); lines.LastOrDefault() != rows[run] && waited.Elapsed.TotalSeconds < 10; Thread.Sleep(50))
+            {
+                try
+                {
+                    lines = server.DownloadString(Environment.GetEnvironmentVariable("RUNLOG_FTP_ADDRESS") + playerId + ".csv")
+                        .Split('\n').Select(line => line.Trim()).Where(line => line != "").ToList();
+                }
+                catch (WebException)
+                {
+                }
+            }
         }
-        var server = new WebClient { Credentials = new NetworkCredential("<FTP_USERNAME>", "<FTP_PASSWORD>") };
-        var lines = server.DownloadString(Environment.GetEnvironmentVariable("RUNLOG_FTP_ADDRESS") + playerId + ".csv")
-            .Split('\n').Select(line => line.Trim()).Where(line => line != "").ToList();
         Assert.Equal("pID; gameSession; Score", lines[0]);
         Assert.Single(lines, line => line.StartsWith("pID"));
         Assert.Equal(rows, lines.Skip(lines.Count - 2));
     }
 
     [Fact]
-    public void WithNoServerTheRunLogReportsTheErrorAndTheGameGoesOn()
+    public void WithAServerThatIsSilentOrGoneTheGameGoesOnAndTheRunLogReportsTheError()
     {
+        // A server that takes the connection and never answers, then goes.
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
-        int closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
         var start = new ProcessStartInfo("dotnet", typeof(Game).Assembly.Location) { RedirectStandardInput = true, RedirectStandardOutput = true };
-        start.Environment["RUNLOG_FTP_ADDRESS"] = "ftp://127.0.0.1:" + closedPort + "/";
+        start.Environment["RUNLOG_FTP_ADDRESS"] = "ftp://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
         start.Environment["PERSISTENT_DATA_PATH"] = Directory.CreateTempSubdirectory("rooftops-tests").FullName;
         using var game = Process.Start(start);
         game.StandardInput.Write("wait 0.05\nkey Jump\nwait 60\nclick Retry\nwait 1\n");
+        game.StandardInput.Flush();
+        var output = new List<string>();
+        void ReadUntil(string text)
+        {
+            while (output.LastOrDefault()?.Contains(text) != true)
+            {
+                var line = game.StandardOutput.ReadLineAsync();
+                Assert.True(line.Wait(TimeSpan.FromSeconds(20)) && line.Result != null, string.Join("\n", output));
+                output.Add(line.Result);
+            }
+        }
+        ReadUntil("canvases=game hero=0.00,10.50,4.");
+        listener.Stop();
+        ReadUntil("System.Net.WebException");
         game.StandardInput.Close();
-        var output = game.StandardOutput.ReadToEnd().Split('\n');
         game.WaitForExit();
-        Assert.Contains(output, line => line.StartsWith("System.Net.WebException"));
-        Assert.Contains("canvases=game hero=0.00,10.50,4.", output[^2]);
     }
 }
