@@ -54,7 +54,7 @@ public class BackGroundManager
     internal void GenBackGround()
     {
         int deadCounter = 0;
-        while (objectRows[objectRows.Count - 1][0].transform.position.z < world.transform.position.z + world.minGenAdvance - world.maxBuildinScale * 1.1)
+        while (objectRows[objectRows.Count - 1][0].transform.position.z < world.transform.position.z + world.minGenAdvance - world.maxBuildingScale * 1.1)
         {
             GenNextTypeRow();
 

@@ -48,7 +48,7 @@ public class WorldGen : MonoBehaviour
     private readonly float rightBorder = 3f;
 
 
-    internal readonly float maxBuildinScale = 3f;
+    internal readonly float maxBuildingScale = 3f;
 
     private GameObject lastGeneratedBuilding;
 
@@ -171,7 +171,7 @@ public class WorldGen : MonoBehaviour
 
     private float GetNextYScale()
     {
-        return GaussianRandom.RangeToMin(1, maxBuildinScale); 
+        return GaussianRandom.RangeToMin(1, maxBuildingScale); 
     }
 
     private float GetNextJumpDistance()
