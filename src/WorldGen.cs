@@ -179,14 +179,13 @@ public class WorldGen : MonoBehaviour
         return GaussianRandom.RangeToMin(minJumpingDistance, maxJumpingDistance);
     }
 
-    private float GetNextZ(float jumpDistance, float scale)
+    private float GetNextZ(float scale, float jumpDistance)
     {
         // The far end is z plus the y-scale. Example: z=4 and scale 4 give 8; adding jump 1 and
         // scale 2 gives 11.
         float oldZ = lastGeneratedBuilding.transform.position.z + lastGeneratedBuilding.transform.localScale.y;
-        float nextZ = oldZ + jumpDistance;
-        // Both arguments are simply added, so swapping them gives the same z.
-        return nextZ + scale;
+        float nextZ = oldZ + scale;
+        return nextZ + jumpDistance;
     }
 
     private void KillWorld()
