@@ -67,7 +67,7 @@ public class move : MonoBehaviour
     private void UpdateCurrentSpeed()
     {
         float timeRunning = Time.time - currentStartTime;
-        if (GetComponent<move>().IsJumping())
+        if (IsJumping())
         {
             currentSpeed = slowSpeed;
             return;
@@ -183,11 +183,11 @@ public class move : MonoBehaviour
 
     private bool IsTooFarLeft()
     {
-        return GetComponent<Transform>().position.x < leftBorder;
+        return transform.position.x < leftBorder;
     }
 
     private bool IsTooFarRight()
     {
-        return GetComponent<Transform>().position.x > rightBorder;
+        return transform.position.x > rightBorder;
     }
 }
