@@ -58,7 +58,6 @@ public class SwipishManager : MonoBehaviour
     /// </summary>
     private SwipishAction currentSwipeAction = new SwipishAction();
 
-    private Vector2 currentSwipe;
     // Update is called once per frame
     void Update()
     {
@@ -168,9 +167,8 @@ public class SwipishManager : MonoBehaviour
     {
         currentSwipeAction.endPosition = new Vector2(t.position.x, t.position.y);
         currentSwipeAction.endTime = Time.time;
-        currentSwipe =  currentSwipeAction.endPosition - currentSwipeAction.startPosition;
-        currentSwipeAction.rawDirection = currentSwipe;
-        currentSwipeAction.direction =  GetSwipeDirection(currentSwipe);
+        currentSwipeAction.rawDirection = currentSwipeAction.endPosition - currentSwipeAction.startPosition;
+        currentSwipeAction.direction =  GetSwipeDirection(currentSwipeAction.rawDirection);
         // Straight-line distance from the origin, not the path length, so a curved stroke counts
         // only its net displacement.
         currentSwipeAction.distance = Vector2.Distance(currentSwipeAction.startPosition, currentSwipeAction.endPosition);
