@@ -13,10 +13,10 @@ public class retry : MonoBehaviour
     void Start()
     {  
 
-        SwipeManager tc = GetComponent<SwipeManager>();
+        SwipeManager swipeManager = GetComponent<SwipeManager>();
         // Any short press reported by this object's SwipeManager reloads; the action details are
         // ignored.
-        tc.onShortPress += HandleClick;
+        swipeManager.onShortPress += HandleClick;
     }
 
     // Update is called once per frame
